@@ -98,10 +98,9 @@ namespace Prerequisite
 					process.StartInfo.Arguments=" remove";
 					process.StartInfo.WindowStyle=ProcessWindowStyle.Hidden;
 					process.Start();
-					// Waits at most ProcessTimeOut milliseconds, then carries on whether or not
-					// vdk has exited.
+					// Waits at most ProcessTimeOut milliseconds, then carries on; a vdk that has
+					// not exited by then is killed in finally.
 					process.WaitForExit(Prerequisite.Properties.Settings.Default.ProcessTimeOut);
-					process.Close();
 				}
 				catch{}
 				finally
@@ -109,9 +108,9 @@ namespace Prerequisite
 					try
 					{
 						process.Kill();
-						process.Dispose();
 					}
 					catch{}
+					process.Dispose();
 				}
 			}
 			catch{}
@@ -240,9 +239,9 @@ namespace Prerequisite
 				try
 				{
 					process.Kill();
-					process.Dispose();
 				}
 				catch{}
+				process.Dispose();
 			}
 		}
 
