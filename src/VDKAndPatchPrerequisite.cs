@@ -247,9 +247,8 @@ namespace Prerequisite
 
 		private bool SetMountLimit(int nLimit)
 		{
-			bool bRet=false;
 			// Above 22, returns false without running vdk.
-			if(nLimit>22) return bRet;
+			if(nLimit>22) return false;
 			Process process=new Process();
 			try
 			{
