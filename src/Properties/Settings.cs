@@ -1,5 +1,3 @@
-using System.Diagnostics;
-
 namespace Prerequisite.Properties
 {
 	[global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
